@@ -1,0 +1,5 @@
+namespace Talrabex.Library.Adapters {
+	public interface EventLogEntry {
+		string Message { get;  }
+	}
+}

@@ -1,0 +1,10 @@
+namespace Talrabex.Library.Adapters {
+	public interface IHttpContext {
+		ICache Cache { get; }
+		IHttpApplicationState Application { get; } 
+
+		IHttpRequest Request { get; }
+		IHttpResponse Response { get;  }
+
+	}
+}

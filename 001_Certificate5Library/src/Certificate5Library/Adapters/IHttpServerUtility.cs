@@ -1,0 +1,7 @@
+namespace Talrabex.Library.Adapters {
+	using System.Web;
+
+	public interface IHttpServerUtility {
+		string MapPath(string url);
+	}
+}
