@@ -533,7 +533,10 @@ namespace Talrabex.ExportService.Service
             IssuerSettings_v5 issuer = FindIssuerSettings(req.Issuer);
             if (issuer == null)
                 throw new ApplicationException(string.Format("Unknown issuer name: '{0}'.", req.Issuer));
-            return PerformExport(issuer, req.Test);
+            ExportResponse res = PerformExport(issuer, req.Test);
+            if (!req.Test)
+                SaveStatus(res.Status);
+            return res;
             
         }
 
