@@ -157,6 +157,8 @@ namespace Talrabex.ExportService.UI
         {
             if (ValidateControls())
             {
+                if (dsCurrent != null)
+                    GetInteractor(dsCurrent).Save(dsCurrent);
                 new UiSettingsLoader(dlg, this).SaveSettings();
 
                 dlg.IssuerSettings.DataSources = dlg
