@@ -27,7 +27,7 @@ namespace Talrabex.Tests
         }
 
         [Test]
-        public void TestThenRealExportAnswersDiagnosticsAndSavesStatus()
+        public void TestThenRealExportAnswersDiagnosticsAndUploads()
         {
             var service = Service(TestData.Issuer());
             File.Delete(TestData.StoreFile);
@@ -50,7 +50,6 @@ namespace Talrabex.Tests
                 var stored = (UploadedCertificate_v4_0[])new XmlSerializer(typeof(UploadedCertificate_v4_0[])).Deserialize(stm);
                 CollectionAssert.AreEqual(new[] { "C1", "C2", "C10" }, stored.Select(c => c.certId));
             }
-            Assert.AreEqual(3, service.VisitGetStatus(new GetStatusRequest()).Status.Records);
         }
 
         [Test]
@@ -183,6 +182,7 @@ namespace Talrabex.Tests
     public class ServiceHostTests
     {
         private static readonly string SettingsFile = "/usr/share/Talrabex/ExportService.configuration";
+        private static readonly string ErrorsFile = "/usr/share/Talrabex/errors.txt";
         private static readonly string StatusFile = Path.Combine(Path.GetDirectoryName(typeof(ExportResponse).Assembly.Location), "ExportService.status");
         private ExportService.Service.ExportService service;
         private byte[] saved;
@@ -222,10 +222,14 @@ namespace Talrabex.Tests
         {
             var proxy = new ServiceProxy();
             File.Delete(StatusFile);
+            File.Delete(ErrorsFile);
+            IssuerSettings_v5 idle = TestData.Issuer("wrong");
+            idle.IssuerName = "Fjord Idle";
+            idle.IsTimerEnabled = false;
 
-            proxy.SaveSettings(new ExportToolSettings_v5 { ExportTime = DateTime.Now.AddSeconds(2), IssuerSettings = new[] { TestData.Issuer() } });
+            proxy.SaveSettings(new ExportToolSettings_v5 { ExportTime = DateTime.Now.AddSeconds(2), IssuerSettings = new[] { idle, TestData.Issuer() } });
 
-            Assert.AreEqual("Acme Cert", proxy.GetSettings().IssuerSettings.Single().IssuerName);
+            CollectionAssert.AreEqual(new[] { "Fjord Idle", "Acme Cert" }, proxy.GetSettings().IssuerSettings.Select(i => i.IssuerName));
             StringAssert.Contains("<IssuerName>Acme Cert</IssuerName>", File.ReadAllText(SettingsFile));
             Assert.IsTrue(File.Exists(SettingsFile + ".old"));
             for (int i = 0; i < 100 && !File.Exists(StatusFile); i++)
@@ -233,6 +237,7 @@ namespace Talrabex.Tests
             Thread.Sleep(500);
             ServiceStatus status = proxy.GetStatus();
             Assert.AreEqual(new[] { 4, 1, 3 }, new[] { status.Errors, status.Warnings, status.Records });
+            Assert.IsFalse(File.Exists(ErrorsFile), "the issuer whose daily export is disabled was exported");
         }
     }
 }

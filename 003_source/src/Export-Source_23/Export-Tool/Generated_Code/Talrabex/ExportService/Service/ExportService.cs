@@ -491,6 +491,8 @@ namespace Talrabex.ExportService.Service
         {            
             foreach (IssuerSettings_v5 issuer in settings.IssuerSettings)
             {
+                if (!issuer.IsTimerEnabled)
+                    continue;
                 EventLog.WriteEntry(string.Format("Exporting {0} certificates to {1}", issuer.IssuerName, issuer.WebServiceUrl), EventLogEntryType.Information);
 
                 try
@@ -533,10 +535,7 @@ namespace Talrabex.ExportService.Service
             IssuerSettings_v5 issuer = FindIssuerSettings(req.Issuer);
             if (issuer == null)
                 throw new ApplicationException(string.Format("Unknown issuer name: '{0}'.", req.Issuer));
-            ExportResponse res = PerformExport(issuer, req.Test);
-            if (!req.Test)
-                SaveStatus(res.Status);
-            return res;
+            return PerformExport(issuer, req.Test);
             
         }
 
