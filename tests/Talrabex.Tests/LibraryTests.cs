@@ -51,6 +51,8 @@ namespace Talrabex.Library.Tests
             var stm = new MemoryStream();
             var csv = new CsvResultFormatter(stm) { FormatColumnHeaders = true };
             csv.FormatQuery(new List<Cert> { new Cert { Id = "C1", Scope = "Build" } });
+            Assert.AreEqual(1, csv.RowsFormatted);
+            Assert.AreEqual("Id,Scope" + NL + "C1,Build" + NL, Encoding.ASCII.GetString(stm.ToArray()));
             csv.FormatRow("C2", 7);
             csv.Flush();
             Assert.AreEqual("Id,Scope" + NL + "C1,Build" + NL + "C2,7" + NL, Encoding.ASCII.GetString(stm.ToArray()));
@@ -78,8 +80,10 @@ namespace Talrabex.Library.Tests
             Assert.AreEqual("text/csv", response.ContentType);
             Assert.AreEqual("iso-8859-1", response.ContentEncoding.WebName);
 
+            response.ContentType = null;
             CsvResultFormatter.ReturnDataAsAttachment(s => s.WriteByte((byte)'x'), response);
-            Assert.AreEqual("attachment; filename=results.xml", response.Headers["Content-Disposition"]);
+            Assert.AreEqual("text/csv", response.ContentType);
+            Assert.AreEqual("attachment; filename=results.csv", response.Headers["Content-Disposition"]);
             Assert.AreEqual("x", Encoding.ASCII.GetString(response.Output.ToArray()));
             Assert.IsTrue(response.Closed);
         }

@@ -30,8 +30,8 @@ namespace Talrabex.Library.Formatting {
 			response.Clear();
 			response.ClearContent();
 			response.ClearHeaders();
-			response.ContentType = "text/xml";
-			response.AddHeader("Content-Disposition", "attachment; filename=results.xml");
+			response.ContentType = MimeType;
+			response.AddHeader("Content-Disposition", "attachment; filename=results.csv");
 			outputFormatter(response.OutputStream);
 			response.OutputStream.Flush();
 			response.Flush();

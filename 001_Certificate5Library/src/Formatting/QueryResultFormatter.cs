@@ -26,14 +26,18 @@ namespace Talrabex.Library.Formatting {
 				if (properties == null)
 					properties = item.GetType().GetProperties();
 				FormatItem(properties, item);
+				rows++;
 			}
+			Flush();
 		}
 
 		public void FormatQuery<T>(IEnumerable<T> items) {
 			var properties = typeof(T).GetProperties(); 
 			foreach (T item in items) {
 				FormatItem(properties, item);
+				rows++;
 			}
+			Flush();
 		}
 
 		public virtual void FormatRow(params object[] data) {

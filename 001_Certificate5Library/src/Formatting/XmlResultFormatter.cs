@@ -46,7 +46,7 @@ namespace Talrabex.Library.Formatting {
 			
 			if (o is DateTime) {
 				DateTime dt = (DateTime) o;
-				writer.WriteString(dt.ToString("yyyy-MM-dd"));
+				writer.WriteString(dt.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
 			} else {
 				writer.WriteString(string.Format(CultureInfo.InvariantCulture, "{0}", o).Trim());
 			}
