@@ -16,8 +16,10 @@ namespace Talrabex.ExportCmd
 			{
 				Application.Run(new IssuerManagerDialog());
 			}
-			catch
-			{}
+			catch (Exception ex)
+			{
+				MessageBox.Show(ex.Message, "Talrabex Export Tool", MessageBoxButtons.OK, MessageBoxIcon.Error);
+			}
 		}
 	}
 
