@@ -10,7 +10,7 @@ using System.Text;
 
 namespace Microsoft.SharePoint.Client
 {
-    public class ClientContext
+    public class ClientContext : IDisposable
     {
         private readonly List<ListItemCollection> pending = new List<ListItemCollection>();
 
@@ -28,6 +28,12 @@ namespace Microsoft.SharePoint.Client
         {
             pending.Add(items);
             return items;
+        }
+
+        /// <summary>Drops the queries loaded and not yet executed.</summary>
+        public void Dispose()
+        {
+            pending.Clear();
         }
 
         /// <summary>Reads every list that a query was loaded for: first row the field names, "id;#text" a lookup value, empty a null.</summary>

@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Data.Odbc;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Web.Services.Protocols;
@@ -37,18 +41,18 @@ namespace Talrabex.Tests
             CollectionAssert.AreEquivalent(new[] {
                 "Error_v2_0 C4: Expected the field 'dateIssued' to be a DateTime, but it is a System.String",
                 "Error_v2_0 S11: Required string 'countryCode' in list 'Sites' is missing.",
-                "Error_v2_0 C3S3: Required field 'certType' is missing.",
+                "Error_v2_0 C3: The required field 'certType' is missing.",
                 "Error_v2_0 C11S11: Required field 'countryCode' is missing.",
                 "Warning_v2_0 S9: Alias DUNS '999999' names a site that was not uploaded.",
                 "Summary_v3_0 : " }, messages);
-            Assert.AreEqual(new[] { 4, 1, 3 }, new[] { test.Status.Errors, test.Status.Warnings, test.Status.Records });
+            Assert.AreEqual(new[] { 4, 1, 4 }, new[] { test.Status.Errors, test.Status.Warnings, test.Status.Records });
             Assert.IsFalse(File.Exists(TestData.StoreFile));
 
             service.VisitExport(new ExportRequest { Issuer = "Acme Cert", Test = false });
             using (var stm = File.OpenRead(TestData.StoreFile))
             {
                 var stored = (UploadedCertificate_v4_0[])new XmlSerializer(typeof(UploadedCertificate_v4_0[])).Deserialize(stm);
-                CollectionAssert.AreEqual(new[] { "C1", "C2", "C10" }, stored.Select(c => c.certId));
+                CollectionAssert.AreEqual(new[] { "C1", "C2", "C10", "C10" }, stored.Select(c => c.certId));
             }
         }
 
@@ -88,8 +92,8 @@ namespace Talrabex.Tests
             var source = new DatabaseSource_v3
             {
                 ConnectionString = TestData.DatabaseConnection,
-                SqlQuery = "SELECT 'C1' AS certId, 'ISO9001' AS certType, 'Welding' AS scope, '2020-01-15' AS dateIssued, 1 AS disabled" +
-                    " UNION ALL SELECT 'C2', 'ISO9001', 'Bell' || char(7), '2020-01-15', 0 UNION ALL SELECT 'C3', 'ISO9001', 'Wood', 'soon', 0"
+                SqlQuery = "SELECT 'C1' AS certId, 'ISO9001' AS certType, 'Welding' AS scope, '2020-01-15' AS dateIssued, 1 AS disabled, 'S1' AS siteId, 'Acme' AS siteName, 'SE' AS countryCode" +
+                    " UNION ALL SELECT 'C2', 'ISO9001', 'Bell' || char(7), '2020-01-15', 0, 'S1', 'Acme', 'SE' UNION ALL SELECT 'C3', 'ISO9001', 'Wood', 'soon', 0, 'S1', 'Acme', 'SE'"
             };
             using (var importer = new DbCertificateImporter(diags, source))
             {
@@ -100,6 +104,18 @@ namespace Talrabex.Tests
                     "C2: The field 'scope' contains invalid non-printable characters.",
                     "C3: Expected the field 'dateIssued' to be a DateTime, but it is a System.String" },
                     diags.Select(d => d.certId + ": " + d.message));
+            }
+        }
+
+        [Test]
+        public void ImporterOnAnOpenConnectionRunsTheSourcesQueries()
+        {
+            var conn = new OdbcConnection(TestData.DatabaseConnection);
+            conn.Open();
+            using (var importer = new DbCertificateImporter(new List<Diagnostic_v2_0>(), conn, TestData.Database()))
+            {
+                CollectionAssert.AreEqual(new[] { "C1", "C2" }, importer.ImportAllCertificates().Select(c => c.certId));
+                Assert.AreEqual(2, importer.ImportAllAliases().Length);
             }
         }
 
@@ -120,7 +136,7 @@ namespace Talrabex.Tests
             {
                 var certs = importer.ImportAllCertificates();
 
-                CollectionAssert.AreEqual(new[] { "C10 ISO9001 S10 Epsilon AB SE SWEDAC", "C11 ISO14001 S11 Zeta AB  SWEDAC" },
+                CollectionAssert.AreEqual(new[] { "C10 ISO9001 S10 Epsilon AB SE SWEDAC", "C10 ISO14001 S10 Epsilon AB SE SWEDAC", "C11 ISO14001 S11 Zeta AB  SWEDAC" },
                     certs.Select(c => string.Join(" ", c.certId, c.certType, c.site.siteId, c.site.siteName, c.site.countryCode, c.accreditationBody)));
                 Assert.AreEqual(new DateTime(2022, 3, 3), certs[0].dateIssued);
                 CollectionAssert.AreEqual(new[] { "S11: Required string 'countryCode' in list 'Sites' is missing." },
@@ -215,6 +231,7 @@ namespace Talrabex.Tests
             Assert.AreEqual(DateTime.MinValue, proxy.GetStatus().LastExport);
             var ex = Assert.Throws<ApplicationException>(() => proxy.ExportCertificates("Nobody", true));
             Assert.AreEqual("Unknown issuer name: 'Nobody'.", ex.Message);
+            Assert.AreEqual(IPAddress.Loopback, IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpListeners().Single(e => e.Port == 4512).Address);
         }
 
         [Test, Order(2)]
@@ -236,8 +253,16 @@ namespace Talrabex.Tests
                 Thread.Sleep(200);
             Thread.Sleep(500);
             ServiceStatus status = proxy.GetStatus();
-            Assert.AreEqual(new[] { 4, 1, 3 }, new[] { status.Errors, status.Warnings, status.Records });
+            Assert.AreEqual(new[] { 4, 1, 4 }, new[] { status.Errors, status.Warnings, status.Records });
             Assert.IsFalse(File.Exists(ErrorsFile), "the issuer whose daily export is disabled was exported");
+        }
+
+        [Test, Order(3)]
+        public void StopClosesPort4512()
+        {
+            service.Stop();
+
+            Assert.Throws<SocketException>(() => new ServiceProxy().GetSettings());
         }
     }
 }

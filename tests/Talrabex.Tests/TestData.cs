@@ -41,7 +41,7 @@ namespace Talrabex.Tests
                 }
             }
             WriteList("Sites", "SiteID,Title,Country", "S10,Epsilon AB,SE", "S11,Zeta AB,");
-            WriteList("Certs", "CertID,Type,Issued,Expires", "C10,ISO9001,3;#2022-03-03,2028-01-01", "C11,,2022-04-04,2028-01-01", "C12,ISO9001,2022-05-05,2028-01-01");
+            WriteList("Certs", "CertID,Type,Issued,Expires", "C10,ISO9001,3;#2022-03-03,2028-01-01", "C10,ISO14001,2022-03-04,2028-01-01", "C11,,2022-04-04,2028-01-01", "C12,ISO9001,2022-05-05,2028-01-01");
             WriteList("SiteCerts", "SiteID,CertID,Type,Body", "S10,C10,,SWEDAC", "S11,C11,ISO14001,SWEDAC");
             WriteList("Aliases", "siteId,aliasType,aliasId", "S10,VAT,SE556");
         }

@@ -16,7 +16,7 @@ namespace Talrabex.ExportService.Service
 		private SharePointSource_v3 sp;
 		private ClientContext ctx;
 		private Dictionary<string, SpSite> siteDict;
-		private Dictionary<string, SpCertification> certDict;
+		private ILookup<string, SpCertification> certDict;
 
 		public SharePointImporter(List<Diagnostic_v2_0> reports,
 			SharePointSource_v3 sp) : base(reports)
@@ -24,6 +24,15 @@ namespace Talrabex.ExportService.Service
 			this.sp = sp;
 
 			this.ctx = ConnectToSharePointOnline();
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing && ctx != null)
+			{
+				ctx.Dispose();
+				ctx = null;
+			}
 		}
 
 		public override UploadedCertificate_v4_0[] ImportAllCertificates()
@@ -42,7 +51,7 @@ namespace Talrabex.ExportService.Service
 			DumpCerts(spCerts);
 			this.certDict = spCerts
 				.Where(c => !string.IsNullOrEmpty(c.certId))
-				.ToDictionary(c => c.certId);
+				.ToLookup(c => c.certId);
 
 			SpSiteCertification[] spSiteCerts = GetQueryItems(sp.SiteCertifications,
 				new Func<ListItem, SharePointQuery_v3, SpSiteCertification>(ReadSiteCertification));
@@ -277,8 +286,7 @@ namespace Talrabex.ExportService.Service
 
 
 
-			SpCertification cert;
-			if (!string.IsNullOrEmpty(siteCert.certId) && this.certDict.TryGetValue(siteCert.certId, out cert))
+			foreach (SpCertification cert in this.certDict[siteCert.certId])
 			{
 				if (string.IsNullOrEmpty(cert.scope))
 					cert.scope = GetString(query, item, "scope", cert, false);

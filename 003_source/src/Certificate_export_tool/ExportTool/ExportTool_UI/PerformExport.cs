@@ -204,6 +204,7 @@ namespace Talrabex.ExportService.UI
             }
             catch (Exception ex)
             {
+                dlg.DiagnosticList.Items.Clear();
                 CrashDump(ex);
                 ErrorBox("An error occurred while exporting certificates. ", ex, false);
             }
@@ -270,7 +271,7 @@ namespace Talrabex.ExportService.UI
         {
             var sb = new StringBuilder();
             sb.Append(prefix);
-            sb.AppendFormat(". {0}", ex.Message);
+            sb.Append(ex.Message);
             if (showInnerExceptions)
             {
                 while (ex.InnerException != null)

@@ -25,6 +25,8 @@ namespace Talrabex.ExportService.Service
             }
             catch (Exception dbOpenEx)
             {
+                if (dbConn != null)
+                    dbConn.Dispose();
                 try
                 {
                     dbConn = new OleDbConnection(settings.ConnectionString);
@@ -37,8 +39,9 @@ namespace Talrabex.ExportService.Service
             }
         }
 
-        public DbCertificateImporter(List<Diagnostic_v2_0> diags, IDbConnection conn) : base(diags)
+        public DbCertificateImporter(List<Diagnostic_v2_0> diags, IDbConnection conn, DatabaseSource_v3 settings) : base(diags)
         {
+            this.settings = settings;
             dbConn = conn;
         }
 
@@ -60,7 +63,7 @@ namespace Talrabex.ExportService.Service
             {
                 return Convert.ToBoolean(rdr.GetValue(i));
             }
-            catch (InvalidCastException)
+            catch (Exception ex) when (ex is InvalidCastException || ex is FormatException)
             {
                 AddError(cert, string.Format("Expected the field '{0}' to be a boolean, but it is a {1}", fieldName, rdr.GetFieldType(i)));
                 return false;
@@ -71,7 +74,11 @@ namespace Talrabex.ExportService.Service
         {
             int i = GetOrdinal(rdr, cert, fieldName);
             if (i < 0 || rdr.IsDBNull(i))
+            {
+                if (required)
+                    AddError(cert, string.Format("The required field '{0}' is missing.", fieldName));
                 return DateTime.MinValue;
+            }
             try
             {
                 return Convert.ToDateTime(rdr[fieldName]);
@@ -116,7 +123,11 @@ namespace Talrabex.ExportService.Service
         {
             int i = GetOrdinal(rdr, cert, fieldName);
             if (i < 0 || rdr.IsDBNull(i))
+            {
+                if (required && cert != null)
+                    AddError(cert, string.Format("The required field '{0}' is missing.", fieldName));
                 return null;
+            }
             string s;
             try
             {
@@ -156,6 +167,7 @@ namespace Talrabex.ExportService.Service
             IDbCommand cmd = dbConn.CreateCommand();
             cmd.CommandType = CommandType.Text;
             cmd.CommandText = settings.SqlQuery;
+            using(cmd)
             using(IDataReader rdr = cmd.ExecuteReader())
             {
                 while(rdr.Read())

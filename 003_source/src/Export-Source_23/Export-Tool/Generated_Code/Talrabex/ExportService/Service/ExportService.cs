@@ -132,7 +132,7 @@ namespace Talrabex.ExportService.Service
             StartTimer(settings.ExportTime);
 
             socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            IPEndPoint localEP = new IPEndPoint(IPAddress.Any, 4512);
+            IPEndPoint localEP = new IPEndPoint(IPAddress.Loopback, 4512);
             socket.Bind(localEP);
             socket.Listen(2);
 
@@ -151,6 +151,16 @@ namespace Talrabex.ExportService.Service
             {
                 timer.Dispose();
                 timer = null;
+            }
+            if (thread != null)
+            {
+                thread.Abort();
+                thread = null;
+            }
+            if (socket != null)
+            {
+                socket.Close();
+                socket = null;
             }
         }
 
