@@ -36,8 +36,8 @@ namespace Talrabex.ExportService.Service
             this.InitializeWebProxy(settings.ProxySettings, svc);
             svc.Timeout = WebServiceTimeout;
 
-            string sSessionKey = svc.Login(settings.UserId, settings.Password);
-            return svc.UploadCertificates(sSessionKey, GetClientAgent(), test, this.certs, this.aliases, certExtras);
+            string sessionKey = svc.Login(settings.UserId, settings.Password);
+            return svc.UploadCertificates(sessionKey, GetClientAgent(), test, this.certs, this.aliases, certExtras);
         }
 
         private void InitializeWebProxy(ProxySettings settings, CertificateUploadService_v4_0 svc)
@@ -68,11 +68,10 @@ namespace Talrabex.ExportService.Service
         public string GetClientAgent()
         {
             // get version from binary
-            var icustValues = this.GetType().Assembly.GetCustomAttributes(typeof(AssemblyFileVersionAttribute), true);
-            AssemblyFileVersionAttribute fvAttr = (AssemblyFileVersionAttribute)icustValues[0];
-            string version = fvAttr.Version;
+            var attributes = this.GetType().Assembly.GetCustomAttributes(typeof(AssemblyFileVersionAttribute), true);
+            AssemblyFileVersionAttribute fvAttr = (AssemblyFileVersionAttribute)attributes[0];
 
-            return string.Format("Talrabex Export Tool - {0}", version);
+            return string.Format("Talrabex Export Tool - {0}", fvAttr.Version);
         }
 
     }

@@ -110,8 +110,7 @@ namespace Talrabex.ExportService.Service
         {
             try
             {
-                int i = rdr.GetOrdinal(fieldName);
-                return i;
+                return rdr.GetOrdinal(fieldName);
             }
             catch (IndexOutOfRangeException)
             {

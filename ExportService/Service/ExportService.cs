@@ -101,8 +101,7 @@ namespace Talrabex.ExportService.Service
         {
             get
             {
-                string appDataFolder = EnsureAppDataDirectory();
-                return appDataFolder + "/crashdump.txt";
+                return EnsureAppDataDirectory() + "/crashdump.txt";
             }
         }
 
@@ -110,8 +109,7 @@ namespace Talrabex.ExportService.Service
         {
             get
             {
-                string appDataFolder = EnsureAppDataDirectory();
-                return appDataFolder + "/errors.txt";
+                return EnsureAppDataDirectory() + "/errors.txt";
             }
         }
 
@@ -266,7 +264,6 @@ namespace Talrabex.ExportService.Service
             CollectedData collectedData = CollectFromAllDatasources(settings, diags);
             try
             {
-                UploadedCertificate_v4_0[] allCerts = collectedData.certs.ToArray();
                 ICertificateExporter certExporter = ceFactory.CreateExporter(settings, collectedData.certs.ToArray(), collectedData.monikers.ToArray(), collectedData.extras.ToArray());
                 returnedDiags = certExporter.ExportCertificates(fTest);
                 diags.AddRange(returnedDiags);
@@ -334,16 +331,15 @@ namespace Talrabex.ExportService.Service
             return status;
         }
 
-        private void SaveException(Exception ex, IssuerSettings_v5 svc)
+        private void SaveException(Exception ex, IssuerSettings_v5 issuer)
         {
             using(StreamWriter strm = new StreamWriter(ErrorFile, false, new UTF8Encoding(false)))
             {
                 strm.WriteLine("Error log at {0}", DateTime.Now);
-                strm.WriteLine("Failed to access {0}", svc.WebServiceUrl);
-                if (svc.ProxySettings != null)
+                strm.WriteLine("Failed to access {0}", issuer.WebServiceUrl);
+                if (issuer.ProxySettings != null)
                 {
-                    string proxyUrl = svc.ProxySettings.ProxyServerUrl;
-                    strm.WriteLine("Proxy server: {0}", proxyUrl);
+                    strm.WriteLine("Proxy server: {0}", issuer.ProxySettings.ProxyServerUrl);
                 }
                 else
                 {

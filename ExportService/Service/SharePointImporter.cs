@@ -16,7 +16,7 @@ namespace Talrabex.ExportService.Service
 		private SharePointSource_v3 sp;
 		private ClientContext ctx;
 		private Dictionary<string, SpSite> siteDict;
-		private ILookup<string, SpCertification> certDict;
+		private ILookup<string, SpCertification> certLookup;
 
 		public SharePointImporter(List<Diagnostic_v2_0> reports,
 			SharePointSource_v3 sp) : base(reports)
@@ -49,7 +49,7 @@ namespace Talrabex.ExportService.Service
 				.OrderBy(c => c.certId)
 				.ToArray();
 			DumpCerts(spCerts);
-			this.certDict = spCerts
+			this.certLookup = spCerts
 				.Where(c => !string.IsNullOrEmpty(c.certId))
 				.ToLookup(c => c.certId);
 
@@ -286,7 +286,7 @@ namespace Talrabex.ExportService.Service
 
 
 
-			foreach (SpCertification cert in this.certDict[siteCert.certId])
+			foreach (SpCertification cert in this.certLookup[siteCert.certId])
 			{
 				if (string.IsNullOrEmpty(cert.scope))
 					cert.scope = GetString(query, item, "scope", cert, false);
