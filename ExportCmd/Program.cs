@@ -33,7 +33,7 @@ namespace Talrabex.ExportCmd
 
 	public class FakeServiceProxy : IServiceProxy
 	{
-		public ExportResponse ExportCertificates(string str, bool test)
+		public ExportResponse ExportCertificates(string issuerName, bool test)
 		{
 			return new ExportResponse
 				   {

@@ -158,9 +158,7 @@ namespace Talrabex.ExportService.UI
             // Fix problem that after pressing delete issuer the tree view selects 
             // an issuer on another page with is unexpected.
 
-            TreeNode oldNode;
-
-            oldNode = dlg.Issuers.SelectedNode;
+            TreeNode oldNode = dlg.Issuers.SelectedNode;
             dlg.Issuers.SelectedNode = nextNode;
             dlg.Issuers.Nodes.Remove(oldNode);
         }
@@ -229,7 +227,7 @@ namespace Talrabex.ExportService.UI
         private TreeNode SelectedDataSourceNode()
         {
             TreeNode node = dlg.Issuers.SelectedNode;
-            return ((!(node == null)) && (node.Tag is DataSource_v3)) ? node : null;
+            return (node != null && node.Tag is DataSource_v3) ? node : null;
         }
 
         private IssuerSettings_v5 SelectedIssuer()

@@ -196,10 +196,7 @@ namespace Talrabex.ExportService.UI
 
             try
             {
-                dlg.ServiceProxy = dlg.ServiceProxy;
-#pragma warning disable 618
                 dlg.Diagnostics = ws.ExportCertificates(dlg.IssuerName, fTesting).Diagnostics;
-#pragma warning restore 618
                 this.PopulateDiagnostics(dlg.Diagnostics);
             }
             catch (Exception ex)

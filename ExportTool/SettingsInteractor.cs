@@ -75,14 +75,10 @@ namespace Talrabex.ExportService.UI
         {
             bool enable = dlg.UseProxy.Checked;
             dlg.ProxyServer.Enabled = enable;
-            dlg.ProxyServer.Enabled = enable;
             dlg.ProxyCredentials.Enabled = enable;
             enable = enable && dlg.ProxyCredentials.Checked;
             dlg.ProxyUsername.Enabled = enable;
-            dlg.ProxyUsername.Enabled = enable;
             dlg.ProxyPassword.Enabled = enable;
-            dlg.ProxyPassword.Enabled = enable;
-            dlg.ProxyDomain.Enabled = enable;
             dlg.ProxyDomain.Enabled = enable;
         }
 

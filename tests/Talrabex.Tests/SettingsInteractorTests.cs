@@ -24,7 +24,7 @@ namespace Talrabex.ExportService.UI
         }
 
         [Test]
-        public void EUSI_Test()
+        public void OkValidatesTheIssuerAndKeepsWhatWasTyped()
         {
             var interactor = new RecordingInteractor();
             using (var dlg = new SettingsDialog(interactor) { IssuerSettings = new IssuerSettings_v5(), ServiceProxy = new MemoryProxy() })
